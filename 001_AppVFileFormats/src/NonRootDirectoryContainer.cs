@@ -18,10 +18,10 @@ namespace PelraVio.AppV
 
 		protected void ReadContainer(BinaryReader fileReader)
 		{
-			if ((ushort)((ushort)Header.StorageType & (ushort)StorageType.Type2BlockTable) == (ushort)StorageType.Type2BlockTable) {
+			if ((ushort)((ushort)Header.StorageType & (ushort)DataStorageType.SCI_USES_FILE_TABLE) == (ushort)DataStorageType.SCI_USES_FILE_TABLE) {
 				storageBlockTable = new StorageBlockInfoTable(fileReader);
 			}
-			else if ((ushort)((ushort)Header.StorageType & (ushort)StorageType.Type1BlockTable) == (ushort)StorageType.Type1BlockTable) {
+			else if ((ushort)((ushort)Header.StorageType & (ushort)DataStorageType.SCI_USES_STRUCURE_LIST) == (ushort)DataStorageType.SCI_USES_STRUCURE_LIST) {
 				ReadDirectoryStructs(fileReader);
 			}
 		}
@@ -31,7 +31,7 @@ namespace PelraVio.AppV
 			 do {
 				_DIRECTORY_STRUCT_PRIMARY dirStruct = new _DIRECTORY_STRUCT_PRIMARY(reader);
 
-				if (dirStruct.StructureType != StructureTypeId.None) {
+				if (dirStruct.StructureType != StructureTypeId._empty_) {
 					childDirectories.Add(dirStruct);
 				}
 			} while (reader.BaseStream.Length > reader.BaseStream.Position);

@@ -7,6 +7,10 @@ namespace PelraVio.AppV
    public enum StructureTypeId : uint
    {
       /// <summary>
+      /// No structure: a zero identifier
+      /// </summary>
+      _empty_ = 0x00000000,
+      /// <summary>
       /// Package file
       /// </summary>
       PACKAGE_FILE = 0x00000001,

@@ -15,6 +15,14 @@ namespace PelraVio.AppV
       /// </summary>
       FORMAT_RAW = 0x0001,
       /// <summary>
+      /// A storage block table follows the container header.
+      /// </summary>
+      SCI_USES_FILE_TABLE = 0x0002,
+      /// <summary>
+      /// A list of directory structures follows the container header.
+      /// </summary>
+      SCI_USES_STRUCURE_LIST = 0x0004,
+      /// <summary>
       /// Used for data sizes no greater than 8 bytes and the data is stored in the location that the
       /// DataStoreStreamOffset is.
       /// </summary>
