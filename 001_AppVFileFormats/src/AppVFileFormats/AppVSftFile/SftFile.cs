@@ -124,6 +124,9 @@ namespace PelraVio.AppV
                             this.dataSectionStart = this.reader.BaseStream.Position;
                             this.reader.BaseStream.Seek(0, SeekOrigin.End);
                             break;
+
+                        default:
+                            throw new InvalidOperationException(string.Format("Unknown section identifier \"{0}\" in {1}.", identifierName, filePath));
                     }
                 }
             }

@@ -90,6 +90,7 @@ namespace PelraVio.AppV
         /// </summary>
         public Guid FindOSGuardFileGuid()
         {
+            ReadSection();
             DirectoryMapEntry rootDirEntry = directoryMapEntries.FindRootEntry();
             DirectoryMapEntryCollection entries = directoryMapEntries.FindChildItems(rootDirEntry.ID);
             for (int i = 0; i < entries.Count; i++)

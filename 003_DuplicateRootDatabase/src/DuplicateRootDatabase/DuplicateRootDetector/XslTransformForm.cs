@@ -27,7 +27,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
             this.xmlFilePath = xmlFilePath;
             Shared.PrepareStylesheetRepository();
             textOutputFilePath.Text = Properties.Settings.Default.lastHtmlOutputPath;
-            textXslFilePath.Text = Properties.Settings.Default.lastStylesheetPath;
+            textXslFilePath.Text = string.IsNullOrEmpty(Properties.Settings.Default.lastStylesheetPath) ? Shared.DefaultStyleSheetPath : Properties.Settings.Default.lastStylesheetPath;
         }
         #endregion
 

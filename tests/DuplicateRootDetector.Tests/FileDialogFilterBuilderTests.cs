@@ -1,0 +1,41 @@
+using SyraFen;
+using Xunit;
+
+namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
+{
+	public class FileDialogFilterBuilderTests
+	{
+		[Fact]
+		public void ExtensionsOfOneFileTypeShareAnEntryAndAllFilesComesLast()
+		{
+			FileDialogFilterBuilder builder = new FileDialogFilterBuilder();
+			builder.AddExtension("*");
+			builder.AddExtension("html");
+			builder.AddExtension(" xml ");
+			builder.AddExtension("htm");
+
+			Assert.Equal("HTML document (*.html, *.htm)|*.html;*.htm|XML document (*.xml)|*.xml|All Files (*.*)|*.*", builder.FilterString);
+
+			builder.ShowExtensions = false;
+			Assert.Equal("HTML document|*.html;*.htm|XML document|*.xml|All Files|*.*", builder.FilterString);
+		}
+
+		[Fact]
+		public void AllFilesIsAddedOnlyWhenAskedFor()
+		{
+			FileDialogFilterBuilder builder = new FileDialogFilterBuilder();
+			builder.AddExtension("xsl");
+			Assert.Equal("XSLT stylesheet (*.xsl)|*.xsl", builder.FilterString);
+
+			builder.IncludeAllFiles = true;
+			Assert.Equal("XSLT stylesheet (*.xsl)|*.xsl|All Files (*.*)|*.*", builder.FilterString);
+		}
+
+		[Fact]
+		public void AnExtensionNoFileTypeClaimsHasNoFriendlyName()
+		{
+			Assert.Equal(string.Empty, SyraFen.Win32.Shlwapi.GetFriendlyName("no-such-extension"));
+			Assert.Equal("XML document", SyraFen.Win32.Shlwapi.GetFriendlyName(".XML"));
+		}
+	}
+}
