@@ -1,6 +1,8 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Runtime.InteropServices;
+using System.Xml;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -9,6 +11,9 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 {
 	public class DatabaseTests
 	{
+		[DllImport("libc")]
+		private static extern int symlink(string target, string link);
+
 		[Fact]
 		public void SurveyDirectoryFindsDuplicatedRootFoldersAndPackageIds()
 		{
@@ -59,6 +64,29 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 		}
 
 		[Fact]
+		public void AllDataIsWrittenToXml()
+		{
+			using (TestFolder folder = new TestFolder())
+			using (Database db = new Database())
+			{
+				new SftBuilder { RootFolder = "EDITOR" }.Write(folder["editor.sft"]);
+				db.SurveyDirectory(folder.Path);
+
+				db.WriteXmlFile(folder["all.xml"]);
+
+				XmlDocument doc = new XmlDocument();
+				doc.Load(folder["all.xml"]);
+				XmlElement file = (XmlElement)doc.SelectSingleNode("/sftFiles/file");
+				Assert.Single(doc.SelectNodes("/sftFiles/file"));
+				Assert.Equal(folder["editor.sft"], file.GetAttribute("path"));
+				Assert.Equal("EDITOR", file.GetAttribute("rootFolder"));
+				Assert.Equal(SftBuilder.Created, XmlConvert.ToDateTime(file.GetAttribute("created"), XmlDateTimeSerializationMode.Utc));
+				Assert.Equal(SftBuilder.Modified, XmlConvert.ToDateTime(file.GetAttribute("modified"), XmlDateTimeSerializationMode.Utc));
+				Assert.Equal(new FileInfo(folder["editor.sft"]).Length.ToString(), file.GetAttribute("size"));
+			}
+		}
+
+		[Fact]
 		public void UnreadableFilesAreLoggedAsErrors()
 		{
 			using (TestFolder folder = new TestFolder())
@@ -66,15 +94,19 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 			{
 				new SftBuilder().Write(folder["good.sft"]);
 				File.WriteAllText(folder["bad.sft"], "Hello, this is only text.");
+				Assert.Equal(0, symlink(folder["nowhere"], folder["dead.sft"]));
+				Assert.Equal(0, symlink(folder.Path, folder["loop"]));
 
 				db.SurveyDirectory(folder.Path);
 
 				Assert.Equal(1, db.SftFileCount);
 				Assert.True(db.HasErrors);
 				DataTable errors = db.ErrorTable;
-				Assert.Single(errors.Rows);
-				Assert.Equal(folder["bad.sft"], errors.Rows[0]["filePath"]);
-				Assert.Contains("HELL", (string)errors.Rows[0]["message"]);
+				Assert.Equal(2, errors.Rows.Count);
+				DataRow bad = errors.Select("filePath LIKE '*bad.sft'")[0];
+				Assert.Equal(folder["bad.sft"], bad["filePath"]);
+				Assert.Contains("HELL", (string)bad["message"]);
+				Assert.Contains("The length of the path is", (string)errors.Select("filePath LIKE '*dead.sft'")[0]["message"]);
 			}
 		}
 	}

@@ -1,6 +1,10 @@
+using System;
+using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
 using Xunit;
 
 namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
@@ -13,6 +17,20 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 		internal static T Field<T>(object form, string name)
 		{
 			return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+		}
+
+		internal static object Call(object form, string name, params object[] arguments)
+		{
+			return form.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, arguments);
+		}
+
+		/// <summary>
+		/// Runs a check as the Check button's background worker does, and fills the list as its completion does.
+		/// </summary>
+		private static void Check(MainForm form, string path)
+		{
+			Call(form, "DoBackgroundWork", Field<BackgroundWorker>(form, "bgw"), new DoWorkEventArgs(path));
+			Call(form, "PrepareListViewItems");
 		}
 
 		[Fact]
@@ -33,6 +51,117 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				Assert.Equal("0 SFT files.", Field<ToolStripStatusLabel>(form, "fileCountLabel").Text);
 				Assert.Equal("0 duplicated root folders.", Field<ToolStripStatusLabel>(form, "rootFolderCountLabel").Text);
 				Assert.Equal("0 duplicated package IDs.", Field<ToolStripStatusLabel>(form, "packageIdCountLabel").Text);
+			}
+		}
+
+		[Fact]
+		public void CheckListsDuplicatedRootFoldersAndPackageIds()
+		{
+			using (TestFolder folder = new TestFolder())
+			using (MainForm form = new MainForm())
+			{
+				Guid shared = Guid.NewGuid();
+				new SftBuilder { RootFolder = "VIEWER", PackageId = shared }.Write(folder["one/viewer.sft"]);
+				new SftBuilder { RootFolder = "Viewer", PackageId = shared }.Write(folder["two/viewer.sft"]);
+				new SftBuilder { RootFolder = "SOLO" }.Write(folder["two/solo.sft"]);
+				form.Show();
+
+				Check(form, folder.Path);
+
+				ListView list = Field<ListView>(form, "duplicateListView");
+				Assert.Equal(new string[] { "root folder: viewer", "package ID: " + shared.ToString("D") }, new string[] { list.Groups[0].Header, list.Groups[1].Header });
+				Assert.Equal(4, list.Items.Count);
+				ListViewItem item = list.Groups[0].Items[0];
+				Assert.EndsWith("viewer.sft", item.Text);
+				Assert.Equal(FileSize.AutoFormat(new FileInfo(item.Text).Length), item.SubItems[1].Text);
+				Assert.Equal(SftBuilder.Created.ToLocalTime().ToString(), item.SubItems[2].Text);
+				Assert.Equal(SftBuilder.Modified.ToLocalTime().ToString(), item.SubItems[3].Text);
+				Assert.Equal("Ready.", Field<ToolStripStatusLabel>(form, "statusLabel").Text);
+				Assert.Equal("4 SFT files.", Field<ToolStripStatusLabel>(form, "fileCountLabel").Text);
+				Assert.Equal("1 duplicated root folder.", Field<ToolStripStatusLabel>(form, "rootFolderCountLabel").Text);
+				Assert.Equal("1 duplicated package ID.", Field<ToolStripStatusLabel>(form, "packageIdCountLabel").Text);
+			}
+		}
+
+		[Fact]
+		public void ErrorWindowListsTheFilesThatCouldNotBeRead()
+		{
+			using (TestFolder folder = new TestFolder())
+			using (Database db = new Database())
+			{
+				File.WriteAllText(folder["broken.sft"], "plain text");
+				db.SurveyDirectory(folder.Path);
+
+				using (ErrorDisplayForm form = new ErrorDisplayForm(db.ErrorTable))
+				{
+					form.Show();
+					DataGridView view = Field<DataGridView>(form, "errorView");
+					Assert.Equal(folder["broken.sft"], view.Rows[0].Cells["filePath"].Value);
+					Assert.Contains("PLAI", (string)view.Rows[0].Cells["message"].Value);
+				}
+			}
+		}
+
+		[Fact]
+		public void ExportItemsFollowTheCheckAndExitSavesTheWindowPlace()
+		{
+			using (TestFolder folder = new TestFolder())
+			{
+				MainForm form = new MainForm();
+				form.Show();
+				ToolStripMenuItem export = Field<ToolStripMenuItem>(form, "exportToolStripMenuItem");
+				export.PerformClick();
+				Assert.False(Field<ToolStripMenuItem>(form, "allDataToXMLToolStripMenuItem").Enabled);
+				Assert.False(Field<ToolStripMenuItem>(form, "rootFolderListToHTMLToolStripMenuItem").Enabled);
+
+				Check(form, folder.Path);
+				export.PerformClick();
+				Assert.True(Field<ToolStripMenuItem>(form, "allDataToXMLToolStripMenuItem").Enabled);
+				Assert.True(Field<ToolStripMenuItem>(form, "rootFolderListToHTMLToolStripMenuItem").Enabled);
+
+				form.Location = new Point(50, 60);
+				form.Size = new Size(640, 420);
+				Field<ToolStripMenuItem>(form, "exitToolStripMenuItem").PerformClick();
+				Assert.True(form.IsDisposed);
+				Properties.Settings.Default.Reload();
+				using (MainForm next = new MainForm())
+				{
+					Assert.Equal(new Point(50, 60), next.Location);
+					Assert.Equal(new Size(640, 420), next.Size);
+				}
+			}
+		}
+
+		[Fact]
+		public void RootFolderReportIsMadeWithTheDefaultStylesheet()
+		{
+			using (TestFolder folder = new TestFolder())
+			using (Database db = new Database())
+			{
+				new SftBuilder { RootFolder = "ALPHA" }.Write(folder["x/alpha.sft"]);
+				new SftBuilder { RootFolder = "BETA" }.Write(folder["x/beta.sft"]);
+				new SftBuilder { RootFolder = "ALPHA" }.Write(folder["y/alpha.sft"]);
+				db.SurveyDirectory(folder.Path);
+				db.WriteXmlFile(folder["data.xml"]);
+				Properties.Settings.Default.lastStylesheetPath = string.Empty;
+
+				using (XslTransformForm form = new XslTransformForm(folder["data.xml"]))
+				{
+					Assert.Equal(Shared.DefaultStyleSheetPath, Field<TextBox>(form, "textXslFilePath").Text);
+					Assert.True(File.Exists(Shared.DefaultStyleSheetPath));
+					Assert.True(Field<Button>(form, "createFileButton").Enabled);
+					Call(form, "TransformXML", folder["report.html"]);
+				}
+
+				XmlDocument report = new XmlDocument();
+				report.Load(folder["report.html"]);
+				Assert.Equal("Root Folder List", report.SelectSingleNode("/html/head/title").InnerText);
+				Assert.Equal(new string[] { "ALPHA", "BETA" }, Array.ConvertAll(new XmlNode[] { report.SelectNodes("//h2")[0], report.SelectNodes("//h2")[1] }, n => n.InnerText));
+				XmlNodeList alphaPaths = report.SelectNodes("//h2[. = 'ALPHA']/following-sibling::table[1]/tr/td[1]");
+				Assert.Equal(2, alphaPaths.Count);
+				Assert.Contains(folder["x/alpha.sft"], new string[] { alphaPaths[0].InnerText, alphaPaths[1].InnerText });
+				Assert.Contains(folder["y/alpha.sft"], new string[] { alphaPaths[0].InnerText, alphaPaths[1].InnerText });
+				Assert.Equal(folder["x/beta.sft"], report.SelectSingleNode("//h2[. = 'BETA']/following-sibling::table[1]/tr/td[1]").InnerText);
 			}
 		}
 	}
