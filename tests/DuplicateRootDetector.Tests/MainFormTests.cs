@@ -140,7 +140,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 			{
 				new SftBuilder { RootFolder = "ALPHA" }.Write(folder["x/alpha.sft"]);
 				new SftBuilder { RootFolder = "BETA" }.Write(folder["x/beta.sft"]);
-				new SftBuilder { RootFolder = "ALPHA" }.Write(folder["y/alpha.sft"]);
+				new SftBuilder { RootFolder = "Alpha" }.Write(folder["y/alpha.sft"]);
 				db.SurveyDirectory(folder.Path);
 				db.WriteXmlFile(folder["data.xml"]);
 				Properties.Settings.Default.lastStylesheetPath = string.Empty;
@@ -156,12 +156,13 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				XmlDocument report = new XmlDocument();
 				report.Load(folder["report.html"]);
 				Assert.Equal("Root Folder List", report.SelectSingleNode("/html/head/title").InnerText);
-				Assert.Equal(new string[] { "ALPHA", "BETA" }, Array.ConvertAll(new XmlNode[] { report.SelectNodes("//h2")[0], report.SelectNodes("//h2")[1] }, n => n.InnerText));
-				XmlNodeList alphaPaths = report.SelectNodes("//h2[. = 'ALPHA']/following-sibling::table[1]/tr/td[1]");
+				XmlNodeList folders = report.SelectNodes("//h2");
+				Assert.Equal(new string[] { "ALPHA", "BETA" }, new string[] { folders[0].InnerText.ToUpperInvariant(), folders[1].InnerText });
+				XmlNodeList alphaPaths = report.SelectNodes("(//table)[1]/tr/td[1]");
 				Assert.Equal(2, alphaPaths.Count);
 				Assert.Contains(folder["x/alpha.sft"], new string[] { alphaPaths[0].InnerText, alphaPaths[1].InnerText });
 				Assert.Contains(folder["y/alpha.sft"], new string[] { alphaPaths[0].InnerText, alphaPaths[1].InnerText });
-				Assert.Equal(folder["x/beta.sft"], report.SelectSingleNode("//h2[. = 'BETA']/following-sibling::table[1]/tr/td[1]").InnerText);
+				Assert.Equal(folder["x/beta.sft"], report.SelectSingleNode("(//table)[2]/tr/td[1]").InnerText);
 			}
 		}
 	}
