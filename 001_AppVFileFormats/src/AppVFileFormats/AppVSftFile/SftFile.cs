@@ -161,6 +161,17 @@ namespace PelraVio.AppV
         }
 
         /// <summary>
+        /// Gets the differential SFT header, or null when the package has none.
+        /// </summary>
+        public DifferentialSftHeader DifferentialSft
+        {
+            get
+            {
+                return this.dsft;
+            }
+        }
+
+        /// <summary>
         /// Gets the properties for the package.
         /// </summary>
         public PropertiesHeader Properties
