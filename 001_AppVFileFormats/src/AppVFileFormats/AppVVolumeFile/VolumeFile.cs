@@ -163,6 +163,24 @@ namespace PelraVio.AppV
         }
         #endregion
 
+        #region Public Properties
+        /// <summary>
+        /// Gets the primary volume container.
+        /// </summary>
+        public VolumeContainer VolumeContainerPrimary
+        {
+            get { return this.volumeContainerPrimary; }
+        }
+
+        /// <summary>
+        /// Gets the secondary volume container.
+        /// </summary>
+        public VolumeContainer VolumeContainerSecondary
+        {
+            get { return this.volumeContainerSecondary; }
+        }
+        #endregion
+
         #region Public Methods
         /// <summary>
         /// Returns the Root Directories of the AppV Volume File
