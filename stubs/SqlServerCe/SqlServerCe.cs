@@ -49,7 +49,7 @@ namespace System.Data.SqlServerCe
 	/// <summary>
 	/// A connection to a database file.
 	/// </summary>
-	public class SqlCeConnection : IDisposable
+	public class SqlCeConnection
 	{
 		private const string InformationSchema =
 			"CREATE TABLE INFORMATION_SCHEMA.TABLES (TABLE_NAME nvarchar COLLATE NOCASE, TABLE_TYPE nvarchar COLLATE NOCASE);" +
@@ -108,11 +108,6 @@ namespace System.Data.SqlServerCe
 		public void Close()
 		{
 			inner.Close();
-		}
-
-		public void Dispose()
-		{
-			inner.Dispose();
 		}
 
 		public SqlCeCommand CreateCommand()
@@ -217,7 +212,7 @@ namespace System.Data.SqlServerCe
 			Value = value;
 		}
 
-		public string ParameterName
+		internal string ParameterName
 		{
 			get { return name; }
 		}
@@ -301,10 +296,6 @@ namespace System.Data.SqlServerCe
 
 		private SqlCeConnection connection;
 		private SqlCeParameterCollection parameters = new SqlCeParameterCollection();
-
-		public SqlCeCommand()
-		{
-		}
 
 		public SqlCeCommand(string commandText, SqlCeConnection connection)
 		{
@@ -500,7 +491,7 @@ namespace System.Data.SqlServerCe
 			{
 				if (own != null)
 				{
-					own.Dispose();
+					own.Close();
 				}
 			}
 		}
