@@ -33,6 +33,12 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 			Call(form, "PrepareListViewItems");
 		}
 
+		private static void AssertStatusBar(MainForm form, string files, string rootFolders, string packageIds)
+		{
+			string[] labels = { "statusLabel", "fileCountLabel", "rootFolderCountLabel", "packageIdCountLabel" };
+			Assert.Equal(new string[] { "Ready.", files, rootFolders, packageIds }, Array.ConvertAll(labels, name => Field<ToolStripStatusLabel>(form, name).Text));
+		}
+
 		[Fact]
 		public void MainWindowOpensReadyWithZeroCounts()
 		{
@@ -47,10 +53,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				Assert.Equal(new Point(30, 40), form.Location);
 				Assert.Equal(new Size(700, 500), form.Size);
 				Assert.Equal("Duplicate Root Folder Detector for App-V", form.Text);
-				Assert.Equal("Ready.", Field<ToolStripStatusLabel>(form, "statusLabel").Text);
-				Assert.Equal("0 SFT files.", Field<ToolStripStatusLabel>(form, "fileCountLabel").Text);
-				Assert.Equal("0 duplicated root folders.", Field<ToolStripStatusLabel>(form, "rootFolderCountLabel").Text);
-				Assert.Equal("0 duplicated package IDs.", Field<ToolStripStatusLabel>(form, "packageIdCountLabel").Text);
+				AssertStatusBar(form, "0 SFT files.", "0 duplicated root folders.", "0 duplicated package IDs.");
 			}
 		}
 
@@ -76,10 +79,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				Assert.Equal(FileSize.AutoFormat(new FileInfo(item.Text).Length), item.SubItems[1].Text);
 				Assert.Equal(SftBuilder.Created.ToLocalTime().ToString(), item.SubItems[2].Text);
 				Assert.Equal(SftBuilder.Modified.ToLocalTime().ToString(), item.SubItems[3].Text);
-				Assert.Equal("Ready.", Field<ToolStripStatusLabel>(form, "statusLabel").Text);
-				Assert.Equal("4 SFT files.", Field<ToolStripStatusLabel>(form, "fileCountLabel").Text);
-				Assert.Equal("1 duplicated root folder.", Field<ToolStripStatusLabel>(form, "rootFolderCountLabel").Text);
-				Assert.Equal("1 duplicated package ID.", Field<ToolStripStatusLabel>(form, "packageIdCountLabel").Text);
+				AssertStatusBar(form, "4 SFT files.", "1 duplicated root folder.", "1 duplicated package ID.");
 			}
 		}
 
