@@ -53,14 +53,14 @@ namespace System.Data.SqlServerCe
 	{
 		private const string InformationSchema =
 			"CREATE TABLE INFORMATION_SCHEMA.TABLES (TABLE_NAME nvarchar COLLATE NOCASE, TABLE_TYPE nvarchar COLLATE NOCASE);" +
-			"CREATE TABLE INFORMATION_SCHEMA.COLUMNS (TABLE_NAME nvarchar COLLATE NOCASE, COLUMN_NAME nvarchar COLLATE NOCASE, ORDINAL_POSITION int, " +
+			"CREATE TABLE INFORMATION_SCHEMA.COLUMNS (TABLE_NAME nvarchar COLLATE NOCASE, COLUMN_NAME nvarchar COLLATE NOCASE, " +
 				"DATA_TYPE nvarchar COLLATE NOCASE, CHARACTER_MAXIMUM_LENGTH int, IS_NULLABLE nvarchar COLLATE NOCASE);" +
 			"CREATE TABLE INFORMATION_SCHEMA.INDEXES (TABLE_NAME nvarchar COLLATE NOCASE, INDEX_NAME nvarchar COLLATE NOCASE, COLUMN_NAME nvarchar COLLATE NOCASE);";
 
 		private const string RefreshInformationSchema =
 			"DELETE FROM INFORMATION_SCHEMA.TABLES; DELETE FROM INFORMATION_SCHEMA.COLUMNS; DELETE FROM INFORMATION_SCHEMA.INDEXES;" +
 			"INSERT INTO INFORMATION_SCHEMA.TABLES SELECT name, 'TABLE' FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%';" +
-			"INSERT INTO INFORMATION_SCHEMA.COLUMNS SELECT t.TABLE_NAME, c.name, c.cid + 1, lower(trim(substr(c.type, 1, instr(c.type || '(', '(') - 1))), " +
+			"INSERT INTO INFORMATION_SCHEMA.COLUMNS SELECT t.TABLE_NAME, c.name, lower(trim(substr(c.type, 1, instr(c.type || '(', '(') - 1))), " +
 				"CASE WHEN instr(c.type, '(') > 0 THEN CAST(substr(c.type, instr(c.type, '(') + 1) AS int) END, CASE c.\"notnull\" WHEN 0 THEN 'YES' ELSE 'NO' END " +
 				"FROM INFORMATION_SCHEMA.TABLES AS t, pragma_table_info(t.TABLE_NAME, 'main') AS c ORDER BY t.TABLE_NAME, c.cid;" +
 			"INSERT INTO INFORMATION_SCHEMA.INDEXES SELECT t.TABLE_NAME, l.name, i.name " +
@@ -289,9 +289,9 @@ namespace System.Data.SqlServerCe
 	public class SqlCeCommand : IDisposable
 	{
 		private static readonly Regex Rename = new Regex(@"^\s*sp_rename\s+'((?:[^']|'')*)'\s*,\s*'((?:[^']|'')*)'\s*$", RegexOptions.IgnoreCase);
-		private static readonly Regex TableDefinition = new Regex(@"^\s*(CREATE\s+TABLE|ALTER\s+TABLE)\s+(\[(?:[^\]]|\]\])*\]|\S+)", RegexOptions.IgnoreCase);
-		private static readonly Regex IdentityColumn = new Regex(@"(\[(?:[^\]]|\]\])*\])\s+(\w+)\s+IDENTITY(\s*\(\s*\d+\s*,\s*\d+\s*\))?(\s+NOT\s+NULL)?", RegexOptions.IgnoreCase);
-		private static readonly Regex TextType = new Regex(@"(?<=\]\s+)(N?VARCHAR|N?CHAR|NTEXT)\b(\s*\(\s*\d+\s*\))?", RegexOptions.IgnoreCase);
+		private static readonly Regex TableDefinition = new Regex(@"^\s*(?:CREATE|ALTER)\s+TABLE\s+(\[(?:[^\]]|\]\])*\]|\S+)", RegexOptions.IgnoreCase);
+		private static readonly Regex IdentityColumn = new Regex(@"(\[(?:[^\]]|\]\])*\])\s+(\w+)\s+IDENTITY(\s+NOT\s+NULL)?", RegexOptions.IgnoreCase);
+		private static readonly Regex TextType = new Regex(@"(?<=\]\s+)N(VAR)?CHAR\b(\s*\(\s*\d+\s*\))?", RegexOptions.IgnoreCase);
 		private static readonly Regex Count = new Regex(@"^\s*SELECT\s+COUNT\s*\(", RegexOptions.IgnoreCase);
 
 		private SqlCeConnection connection;
@@ -366,7 +366,7 @@ namespace System.Data.SqlServerCe
 			Match definition = TableDefinition.Match(sql);
 			if (definition.Success)
 			{
-				string table = definition.Groups[2].Value;
+				string table = definition.Groups[1].Value;
 				sql = IdentityColumn.Replace(sql, m =>
 				{
 					// SQLite numbers only INTEGER PRIMARY KEY columns: a trigger numbers the others.

@@ -32,10 +32,11 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 		}
 
 		[Fact]
-		public void AnExtensionNoFileTypeClaimsHasNoFriendlyName()
+		public void AnExtensionNoFileTypeClaimsHasAnEmptyDescription()
 		{
-			Assert.Equal(string.Empty, SyraFen.Win32.Shlwapi.GetFriendlyName("no-such-extension"));
-			Assert.Equal("XML document", SyraFen.Win32.Shlwapi.GetFriendlyName(".XML"));
+			FileDialogFilterBuilder builder = new FileDialogFilterBuilder();
+			builder.AddExtension("no-such-extension");
+			Assert.Equal(" (*.no-such-extension)|*.no-such-extension", builder.FilterString);
 		}
 	}
 }

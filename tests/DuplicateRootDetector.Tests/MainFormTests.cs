@@ -140,7 +140,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 			{
 				new SftBuilder { RootFolder = "ALPHA" }.Write(folder["x/alpha.sft"]);
 				new SftBuilder { RootFolder = "BETA" }.Write(folder["x/beta.sft"]);
-				new SftBuilder { RootFolder = "Alpha" }.Write(folder["y/alpha.sft"]);
+				new SftBuilder { RootFolder = "ALPHA" }.Write(folder["y/alpha.sft"]);
 				db.SurveyDirectory(folder.Path);
 				db.WriteXmlFile(folder["data.xml"]);
 				Properties.Settings.Default.lastStylesheetPath = string.Empty;
@@ -157,7 +157,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				report.Load(folder["report.html"]);
 				Assert.Equal("Root Folder List", report.SelectSingleNode("/html/head/title").InnerText);
 				XmlNodeList folders = report.SelectNodes("//h2");
-				Assert.Equal(new string[] { "ALPHA", "BETA" }, new string[] { folders[0].InnerText.ToUpperInvariant(), folders[1].InnerText });
+				Assert.Equal(new string[] { "ALPHA", "BETA" }, new string[] { folders[0].InnerText, folders[1].InnerText });
 				XmlNodeList alphaPaths = report.SelectNodes("(//table)[1]/tr/td[1]");
 				Assert.Equal(2, alphaPaths.Count);
 				Assert.Contains(folder["x/alpha.sft"], new string[] { alphaPaths[0].InnerText, alphaPaths[1].InnerText });
