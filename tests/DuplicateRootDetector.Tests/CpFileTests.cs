@@ -40,7 +40,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				RegistryEntry(w, RegistryEntryType.Value, "Name", RegistryValueKind.String, Unicode("Hello\0"));
 				RegistryEntry(w, RegistryEntryType.Value, "Path", RegistryValueKind.ExpandString, Unicode("%SFT_MNT%\\App\0"));
 				RegistryEntry(w, RegistryEntryType.Value, "List", RegistryValueKind.MultiString, SftBuilder.Bytes(m => { m.Write((ushort)257); m.Write(2); m.Write(0); m.Write(2); m.Write(Unicode("a\0b\0\0")); }));
-				RegistryEntry(w, RegistryEntryType.Value, "Count", RegistryValueKind.DWord, BitConverter.GetBytes(42));
+				RegistryEntry(w, RegistryEntryType.Value, "Count", RegistryValueKind.DWord, BitConverter.GetBytes(0x89ABCDEFu));
 				RegistryEntry(w, RegistryEntryType.Value, "Blob", RegistryValueKind.Binary, Enumerable.Range(0, 1200).Select(i => (byte)i).ToArray());
 				RegistryEntry(w, RegistryEntryType.Key, @"MACHINE\SOFTWARE\Empty", RegistryValueKind.Unknown, new byte[0]);
 				w.Write(0);
@@ -110,7 +110,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 					Assert.Equal("Hello", values[0].Value.ToString());
 					Assert.Equal("%SFT_MNT%\\App", values[1].Value.ToString());
 					Assert.Equal("a\0b\0", values[2].Value.ToString());
-					Assert.Equal("42", values[3].Value.ToString());
+					Assert.Equal("2309737967", values[3].Value.ToString());
 					Assert.StartsWith("{00, 01, 02, ", values[4].Value.ToString());
 					Assert.EndsWith(", 175}", values[4].Value.ToString());
 					Assert.Equal(SftBuilder.Modified, values[0].LastWrittenTimestamp);

@@ -20,7 +20,7 @@ namespace PelraVio.AppV
         {
             get
             {
-                return BitConverter.ToInt32(RawValue, 0);
+                return BitConverter.ToUInt32(RawValue, 0);
             }
         }
 
