@@ -61,7 +61,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				};
 				file.Write(Container(ContainerType.VOLUME_CONTAINER_P, 0, 0, volume));
 				file.Write(Container(ContainerType.VOLUME_CONTAINER_S, 1, 0, volume));
-				file.Write(Container(ContainerType.CONTAINER_ALLOCATION_MAP, 2, 0, w => { w.Write(8u); w.Write(0u); Table(w, 0, 8); }));
+				file.Write(Container(ContainerType.CONTAINER_ALLOCATION_MAP, 2, 0, w => { w.Write(8u); w.Write(0u); Table(w, 0, 2); }));
 				file.Write(Container(ContainerType.SECURITY_DESCRIPTOR, 3, DataStorageType.SCI_USES_FILE_TABLE, w => Table(w, 2, 1)));
 				file.Write(Container(ContainerType.STORE_ALLOCATION_MAP, 4, 0, w => { w.Write(3u); w.Write(0u); Table(w, 0, 1, 1, 1, 2, 1); }));
 				file.Write(Container(ContainerType.PACKAGE_DIRECTORY, 5, DataStorageType.SCI_USES_STRUCURE_LIST, w =>
@@ -76,20 +76,24 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				new byte[][]
 				{
 					Container(ContainerType.PACKAGE_DIRECTORY, 20, DataStorageType.SCI_USES_STRUCURE_LIST, w => Structure(w, StructureTypeId.PACKAGE_FILE, 30, "app.exe")),
-					Container(ContainerType.PACKAGE_DIRECTORY, 21, DataStorageType.SCI_USES_FILE_TABLE, w => Table(w, 1, 1)),
-					Container(ContainerType.CONTAINER_PACKAGE, 40, 0, w =>
-					{
-						w.Write(Guid.Empty.ToByteArray()); w.Write(SftBuilder.Modified.ToFileTimeUtc());
-						w.Write(5000UL); w.Write(2000UL); w.Write(4000UL); w.Write(1500UL); w.Write(75u); w.Write(80u); w.Write(2u);
-						byte[] name = new byte[128];
-						Encoding.Unicode.GetBytes("MyApp Package").CopyTo(name, 0);
-						w.Write(name); w.Write(1u); w.Write(Guid.Empty.ToByteArray());
-						for (int i = 0; i < 8; i++) w.Write((uint)i);
-						Table(w);
-					}),
+					Container(ContainerType.PACKAGE_DIRECTORY, 21, DataStorageType.SCI_USES_FILE_TABLE, w => Table(w, 2, 1)),
 					Container(ContainerType.PACKAGE_FILE, 30, 0, w => { w.Write(7u); w.Write(2u); for (uint i = 1; i <= 23; i++) w.Write(i); }),
 					Container(ContainerType.RUN_FILE, 30, 0, w => { for (uint i = 101; i <= 123; i++) w.Write(i); }),
 				}.SelectMany(c => c).ToArray().CopyTo(storage, 0);
+				file.Write(storage);
+
+				// The second block of the same map entry, read after directory 21 has read its own block
+				storage = new byte[StorageBlockSize];
+				Container(ContainerType.CONTAINER_PACKAGE, 40, 0, w =>
+				{
+					w.Write(Guid.Empty.ToByteArray()); w.Write(SftBuilder.Modified.ToFileTimeUtc());
+					w.Write(5000UL); w.Write(2000UL); w.Write(4000UL); w.Write(1500UL); w.Write(75u); w.Write(80u); w.Write(2u);
+					byte[] name = new byte[128];
+					Encoding.Unicode.GetBytes("MyApp Package").CopyTo(name, 0);
+					w.Write(name); w.Write(1u); w.Write(Guid.Empty.ToByteArray());
+					for (int i = 0; i < 8; i++) w.Write((uint)i);
+					Table(w);
+				}).CopyTo(storage, 0);
 				file.Write(storage);
 
 				storage = new byte[StorageBlockSize];
@@ -143,6 +147,21 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 					Assert.Null(volume.GetContainer(99));
 				}
 			}
+		}
+
+		[Fact]
+		public void SecondaryStructureNamesAndFarBlockOffsetsAreRead()
+		{
+			byte[] data = SftBuilder.Bytes(w =>
+			{
+				w.Write((uint)StructureTypeId.PACKAGE_FILE); w.Write(0u); w.Write(0u); w.Write(30u); w.Write(0u);
+				w.Write((ushort)0); w.Write((ushort)7); w.Write(new byte[26]); w.Write(Encoding.Unicode.GetBytes("app.exe"));
+			});
+			_DIRECTORY_STRUCT_SECONDARY secondary = new _DIRECTORY_STRUCT_SECONDARY(new BinaryReader(new MemoryStream(data)));
+			Assert.Equal("app.exe", secondary.LongName);
+			Assert.Equal(30u, secondary.ContainerIndex);
+
+			Assert.Equal(16L * 512 + 8192L * 524288, new StorageBlockInfo(8192, 1).GetOffset(512, 524288));
 		}
 
 		[Fact]

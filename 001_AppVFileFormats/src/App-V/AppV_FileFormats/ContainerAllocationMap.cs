@@ -128,6 +128,7 @@ namespace PelraVio.AppV
                         int bytesRead = fileReader.Read(storageSectionTable, 0 , storageSectionTable.Length);
                         MemoryStream memStream = new MemoryStream(storageSectionTable, false);
                         BinaryReader memReader = new BinaryReader(memStream);
+                        blocksMapped++;
 
                         // process all the containers within this block
                         for (long containerMappedCount = 0; containerMappedCount < memReader.BaseStream.Length; containerMappedCount += containerSize)
@@ -135,7 +136,6 @@ namespace PelraVio.AppV
                             // read the container from the in-memory section
                             byte[] container = new byte[containerSize];
                             memReader.Read(container, 0, container.Length);
-                            blocksMapped++;
 
                             MemoryStream containerMemStream = new MemoryStream(container, false);
                             BinaryReader containerMemReader = new BinaryReader(containerMemStream);

@@ -101,8 +101,8 @@ namespace PelraVio.AppV
 
             // read the long file name
             strData = fileReader.ReadBytes(this.fileNameLength * 2);
-            if (this.fileNameLength <= strData.Length)
-                this.fileName = asciiEncoding.GetString(strData, 0, (int)this.fileNameLength);
+            if (this.fileNameLength * 2 <= strData.Length)
+                this.fileName = Encoding.Unicode.GetString(strData, 0, this.fileNameLength * 2);
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace PelraVio.AppV
             if (blockCount == 0 && allocationIndex == 0)
                 return -1;
             
-            return 16L * containerSize + allocationIndex * storageBlockSize;
+            return 16L * containerSize + (long)allocationIndex * storageBlockSize;
         }
         /// <summary>
         /// Returns a <see cref="System.String"></see> that represents this instance.
