@@ -144,11 +144,14 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				db.SurveyDirectory(folder.Path);
 				db.WriteXmlFile(folder["data.xml"]);
 				Properties.Settings.Default.lastStylesheetPath = string.Empty;
+				Properties.Settings.Default.lastHtmlOutputPath = string.Empty;
 
 				using (XslTransformForm form = new XslTransformForm(folder["data.xml"]))
 				{
 					Assert.Equal(Shared.DefaultStyleSheetPath, Field<TextBox>(form, "textXslFilePath").Text);
 					Assert.True(File.Exists(Shared.DefaultStyleSheetPath));
+					Assert.False(Field<Button>(form, "createFileButton").Enabled);
+					Field<TextBox>(form, "textOutputFilePath").Text = folder["report.html"];
 					Assert.True(Field<Button>(form, "createFileButton").Enabled);
 					Call(form, "TransformXML", folder["report.html"]);
 				}

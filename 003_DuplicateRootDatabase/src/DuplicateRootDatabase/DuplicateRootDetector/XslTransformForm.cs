@@ -111,15 +111,15 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
 
         private void ToggleCreateButton()
         {
-            // We always need an output path, so we don't care about it here.
+            // We always need an output path.
             string outputFilePath = textOutputFilePath.Text.Trim();
 
             //Our current stylesheet should always be set by default.
             string stylesheetPath = textXslFilePath.Text.Trim();
 
-            // The stylesheet path HAS to exist, so we set the Enabled property
-            // based on that.
-            createFileButton.Enabled = File.Exists(stylesheetPath);
+            // The stylesheet path HAS to exist and the output path can't be empty,
+            // so we set the Enabled property based on both.
+            createFileButton.Enabled = File.Exists(stylesheetPath) && outputFilePath.Length > 0;
         }
         #endregion
 
