@@ -25,10 +25,11 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 		{
 			FileDialogFilterBuilder builder = new FileDialogFilterBuilder();
 			builder.AddExtension("xsl");
-			Assert.Equal("XSLT stylesheet (*.xsl)|*.xsl", builder.FilterString);
+			builder.AddExtension(".xslt");
+			Assert.Equal("XSLT stylesheet (*.xsl, *.xslt)|*.xsl;*.xslt", builder.FilterString);
 
 			builder.IncludeAllFiles = true;
-			Assert.Equal("XSLT stylesheet (*.xsl)|*.xsl|All Files (*.*)|*.*", builder.FilterString);
+			Assert.Equal("XSLT stylesheet (*.xsl, *.xslt)|*.xsl;*.xslt|All Files (*.*)|*.*", builder.FilterString);
 		}
 
 		[Fact]

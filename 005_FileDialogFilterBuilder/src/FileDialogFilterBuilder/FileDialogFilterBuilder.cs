@@ -163,7 +163,7 @@ namespace SyraFen
                 for (int i = 0; i < extensions.Count; i++)
                 {
                     list.Append("*.");
-                    list.Append(extensions[i]);
+                    list.Append(extensions[i].TrimStart('.'));
 
                     if (i < extensions.Count - 1)
                         list.Append(';');
