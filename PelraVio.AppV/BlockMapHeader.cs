@@ -72,7 +72,7 @@ namespace PelraVio.AppV
 			}
 
 			long filePos = FileReader.BaseStream.Position;
-			FileReader.BaseStream.Seek(base.StartPositionInFile + 9, SeekOrigin.Begin);
+			FileReader.BaseStream.Seek(base.StartPositionInFile + CommonSectionHeader.HeaderSize, SeekOrigin.Begin);
 			
 			byte[] guidBytes = FileReader.ReadBytes(16);
 			id = new Guid(guidBytes);

@@ -113,7 +113,7 @@ namespace PelraVio.AppV
             long originalPos = FileReader.BaseStream.Position;
 
             // Seek past the 9-byte section header
-            FileReader.BaseStream.Seek(StartPositionInFile + 9, SeekOrigin.Begin);
+            FileReader.BaseStream.Seek(StartPositionInFile + CommonSectionHeader.HeaderSize, SeekOrigin.Begin);
 
             securityEntries = new List<SecdEntry>();
             directoryMapEntries = new DirectoryMapEntryCollection();

@@ -97,7 +97,7 @@ namespace PelraVio.AppV
             }
 
             long fileStreamReaderLocation = this.FileReader.BaseStream.Position;
-            this.FileReader.BaseStream.Seek(this.StartPositionInFile + 9, SeekOrigin.Begin);
+            this.FileReader.BaseStream.Seek(this.StartPositionInFile + CommonSectionHeader.HeaderSize, SeekOrigin.Begin);
 
                 // Reserved For Future Use
             this.reserved = this.FileReader.ReadBytes(12);

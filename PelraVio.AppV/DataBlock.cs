@@ -188,7 +188,7 @@ namespace PelraVio.AppV
             }
 
             long fileStreamReaderLocation = this.FileReader.BaseStream.Position;
-            this.FileReader.BaseStream.Seek(this.StartPositionInFile + 9, SeekOrigin.Begin);
+            this.FileReader.BaseStream.Seek(this.StartPositionInFile + CommonSectionHeader.HeaderSize, SeekOrigin.Begin);
 
             // 10 Bytes Reserved
             this.reserved = this.FileReader.ReadBytes(10);

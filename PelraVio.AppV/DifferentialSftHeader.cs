@@ -79,7 +79,7 @@ namespace PelraVio.AppV
 			}
 
 			long filePos = FileReader.BaseStream.Position;
-			FileReader.BaseStream.Seek(StartPositionInFile + 9, SeekOrigin.Begin);
+			FileReader.BaseStream.Seek(StartPositionInFile + CommonSectionHeader.HeaderSize, SeekOrigin.Begin);
 			
 			sizeOldBlocksFB1 = FileReader.ReadInt64();
 			sizeOldBlocksFB2 = FileReader.ReadInt64();

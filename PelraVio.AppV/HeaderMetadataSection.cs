@@ -43,12 +43,12 @@ namespace PelraVio.AppV
             this.startPositionInFile = fileReader.BaseStream.Position;
             this.commonHeader = null;
 
-            if(!((fileReader.BaseStream.Length - (this.startPositionInFile + 1)) < 9))
+            if(!((fileReader.BaseStream.Length - (this.startPositionInFile + 1)) < CommonSectionHeader.HeaderSize))
             {
-                this.commonHeader = new CommonSectionHeader(fileReader.ReadBytes(9));
+                this.commonHeader = new CommonSectionHeader(fileReader.ReadBytes(CommonSectionHeader.HeaderSize));
             }
             
-            fileReader.BaseStream.Seek(this.startPositionInFile + (long)this.commonHeader.SectionSize, SeekOrigin.Begin);
+            fileReader.BaseStream.Seek(this.startPositionInFile + this.commonHeader.SectionSize, SeekOrigin.Begin);
         }
 
         /// <summary>

@@ -245,7 +245,7 @@ namespace PelraVio.AppV
 
             // get the previous position so we can set it back later
             long previousPosition = this.FileReader.BaseStream.Position;
-            FileReader.BaseStream.Seek(this.StartPositionInFile + 9, SeekOrigin.Begin);
+            FileReader.BaseStream.Seek(this.StartPositionInFile + CommonSectionHeader.HeaderSize, SeekOrigin.Begin);
 
             this.streamId = this.FileReader.ReadInt32();
             byte[] guidStorage = this.FileReader.ReadBytes(16);

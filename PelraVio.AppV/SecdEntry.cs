@@ -38,7 +38,7 @@ namespace PelraVio.AppV
 			}
 
 			long filePos = FileReader.BaseStream.Position;
-			FileReader.BaseStream.Seek(StartPositionInFile + 9, SeekOrigin.Begin);
+			FileReader.BaseStream.Seek(StartPositionInFile + CommonSectionHeader.HeaderSize, SeekOrigin.Begin);
 			
 			reserved1 = FileReader.ReadBytes(8);
 			index = FileReader.ReadInt16();

@@ -35,7 +35,7 @@ namespace PelraVio.AppV
 			}
 
 			long filePos = FileReader.BaseStream.Position;
-			FileReader.BaseStream.Seek(base.StartPositionInFile + 9, SeekOrigin.Begin);
+			FileReader.BaseStream.Seek(base.StartPositionInFile + CommonSectionHeader.HeaderSize, SeekOrigin.Begin);
 			
 			packageVersion = FileReader.ReadInt32();
 			creationTimeStamp = DateTime.FromFileTimeUtc(FileReader.ReadInt64());
