@@ -70,17 +70,17 @@ namespace PelraVio.AppV
         /// <param name="fileReader"></param>
         protected void ReadContainer(BinaryReader fileReader)
         {
-            UInt32 structGuid = fileReader.ReadUInt32();
+            UInt32 structId = fileReader.ReadUInt32();
 
             // check for end of structure
-            if (structGuid == 0)
+            if (structId == 0)
             {
                 return;
             }
 
-            if (Enum.IsDefined(typeof(StructureTypeId), structGuid))
+            if (Enum.IsDefined(typeof(StructureTypeId), structId))
             {
-                this.structureType = (StructureTypeId)structGuid;
+                this.structureType = (StructureTypeId)structId;
             }
 
             this.dirDataLen = fileReader.ReadUInt32();
@@ -97,7 +97,7 @@ namespace PelraVio.AppV
             // NOTE:  This seems to not be used in most cases
             strData = fileReader.ReadBytes(26);
             if (this.shortNameLength <= strData.Length)
-                this.shortName = asciiEncoding.GetString(strData, 0, (int)this.shortNameLength);
+                this.shortName = asciiEncoding.GetString(strData, 0, this.shortNameLength);
 
             // read the long file name
             strData = fileReader.ReadBytes(this.fileNameLength * 2);

@@ -82,7 +82,7 @@ namespace PelraVio.AppV
       {
          get
          {
-            if ( Enum.IsDefined(typeof(RegistryValueKind), (Int32)this.valueType) )
+            if ( Enum.IsDefined(typeof(RegistryValueKind), this.valueType) )
             {
                return (RegistryValueKind)this.valueType;
             }

@@ -18,10 +18,10 @@ namespace PelraVio.AppV
 
 		protected void ReadContainer(BinaryReader fileReader)
 		{
-			if ((ushort)((ushort)Header.StorageType & (ushort)DataStorageType.SCI_USES_FILE_TABLE) == (ushort)DataStorageType.SCI_USES_FILE_TABLE) {
+			if ((Header.StorageType & DataStorageType.SCI_USES_FILE_TABLE) == DataStorageType.SCI_USES_FILE_TABLE) {
 				storageBlockTable = new StorageBlockInfoTable(fileReader);
 			}
-			else if ((ushort)((ushort)Header.StorageType & (ushort)DataStorageType.SCI_USES_STRUCURE_LIST) == (ushort)DataStorageType.SCI_USES_STRUCURE_LIST) {
+			else if ((Header.StorageType & DataStorageType.SCI_USES_STRUCURE_LIST) == DataStorageType.SCI_USES_STRUCURE_LIST) {
 				ReadDirectoryStructs(fileReader);
 			}
 		}

@@ -119,10 +119,10 @@ namespace PelraVio.AppV
         {
             do
             {
-                _PACKAGE_FILE_GUID_INFO ai = new _PACKAGE_FILE_GUID_INFO(fileReader);
-                if (!ai.FileGuid.Equals(Guid.Empty)) 
+                _PACKAGE_FILE_GUID_INFO guidInfo = new _PACKAGE_FILE_GUID_INFO(fileReader);
+                if (!guidInfo.FileGuid.Equals(Guid.Empty)) 
                 {
-                    this.Add(ai);
+                    this.Add(guidInfo);
                 }
             }
             while (fileReader.BaseStream.Length > fileReader.BaseStream.Position);

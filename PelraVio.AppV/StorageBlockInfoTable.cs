@@ -17,7 +17,7 @@ namespace PelraVio.AppV
             : base()
         {
            // read the file
-           this.ReadContainer2(fileReader);
+           this.ReadContainer(fileReader);
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace PelraVio.AppV
         ///     Processes the stream
         /// </summary>
         /// <param name="fileReader"></param>
-        protected void ReadContainer2(BinaryReader fileReader)
+        protected void ReadContainer(BinaryReader fileReader)
         {
             while (true)
             {
