@@ -56,13 +56,9 @@ namespace PelraVio.AppV
 
 		public BlockMapEntry GetBlockMapEntry(DirectoryMapEntry mapEntry )
 		{
-			BlockMapEntry bme;
-
 			ReadSection();
 			
-			bme = blockMapEntries.Find(item => ByteArraysAreEqual(item.DirectoryEntryId, mapEntry.ID.ToByteArray(), item.DirectoryEntryId.Length));
-
-			return bme;
+			return blockMapEntries.Find(item => ByteArraysAreEqual(item.DirectoryEntryId, mapEntry.ID.ToByteArray(), item.DirectoryEntryId.Length));
 		}
 		
 		protected override void ReadSection()

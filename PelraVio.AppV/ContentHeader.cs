@@ -123,13 +123,11 @@ namespace PelraVio.AppV
                     {
                         if (tempVersion.Minor >= 5)
                         {
-                            HistoryEntry45 tempEntry = new HistoryEntry45(this.FileReader);
-                            this.historyEntries.Add(tempEntry);
+                            this.historyEntries.Add(new HistoryEntry45(this.FileReader));
                         }
                         else
                         {
-                            HistoryEntry4x tempEntry = new HistoryEntry4x(this.FileReader);
-                            this.historyEntries.Add(tempEntry);
+                            this.historyEntries.Add(new HistoryEntry4x(this.FileReader));
                         }
                     }
                     else

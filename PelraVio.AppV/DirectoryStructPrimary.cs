@@ -222,11 +222,9 @@ namespace PelraVio.AppV
             softDataLength = memReader.ReadUInt64();
             primaryGroupId = memReader.ReadUInt32();
 
-            int fileAttributeString = memReader.ReadInt32();
-            fileAttributes = (FileAttributes)fileAttributeString;
+            fileAttributes = (FileAttributes)memReader.ReadInt32();
 
-            ushort fileTypeFlags = memReader.ReadUInt16();
-            softricityFileTypeFlags = (SoftricityFileTypeFlags)fileTypeFlags;
+            softricityFileTypeFlags = (SoftricityFileTypeFlags)memReader.ReadUInt16();
 
             shortNameLength = memReader.ReadUInt16();
             fileNameLength = memReader.ReadUInt16();

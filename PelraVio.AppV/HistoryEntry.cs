@@ -244,8 +244,7 @@ namespace PelraVio.AppV
             this.platformId = fileReader.ReadInt32();
             this.servicePackVersionMajor = fileReader.ReadInt16();
             this.servicePackVersionMinor = fileReader.ReadInt16();
-            short tempMask = fileReader.ReadInt16();
-            this.suiteMask = (SuiteMaskAttributes)tempMask;
+            this.suiteMask = (SuiteMaskAttributes)fileReader.ReadInt16();
             this.systemType = (SystemType)fileReader.ReadInt16();
             this.processor = fileReader.ReadInt32();
             this.processorFamily = fileReader.ReadInt32();
@@ -275,8 +274,7 @@ namespace PelraVio.AppV
             this.terminalServices = fileReader.ReadInt32() == 1;
             this.reserved3 = fileReader.ReadInt32();
             this.upgradeMode = fileReader.ReadByte() == 1;
-            int tempSaveMode = fileReader.ReadInt32();
-            this.saveMode = (SaveMode)tempSaveMode;
+            this.saveMode = (SaveMode)fileReader.ReadInt32();
         }
         #endregion
 
@@ -574,8 +572,7 @@ namespace PelraVio.AppV
             int sequencerRevision = BitConverter.ToInt32(data, 12);
             int sequencerBuild = BitConverter.ToInt32(data, 16);
 
-            Version toReturn = new Version(sequencerMajor, sequencerMinor, sequencerRevision, sequencerBuild);
-            return toReturn;
+            return new Version(sequencerMajor, sequencerMinor, sequencerRevision, sequencerBuild);
         }
 
         #region Override Methods

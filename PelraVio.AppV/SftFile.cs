@@ -237,9 +237,8 @@ namespace PelraVio.AppV
         public DataBlock GetDataBlock(int offset)
         {
             this.reader.BaseStream.Seek(this.dataSectionStart, SeekOrigin.Begin);
-            this.reader.BaseStream.Seek((long)offset, SeekOrigin.Current);
-            DataBlock block = new DataBlock(this.reader);
-            return block;
+            this.reader.BaseStream.Seek(offset, SeekOrigin.Current);
+            return new DataBlock(this.reader);
         }
 
         /// <summary>

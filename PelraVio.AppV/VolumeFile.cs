@@ -96,7 +96,7 @@ namespace PelraVio.AppV
                 this.fileReader.BaseStream.Seek(0, SeekOrigin.Begin);
 
                 int containerCount = 0;
-                byte[] tempData = new byte[Math.Min((long)containerBlockSize, this.fileReader.BaseStream.Length)];
+                byte[] tempData = new byte[Math.Min(containerBlockSize, this.fileReader.BaseStream.Length)];
 
                 while (this.fileReader.BaseStream.Position != this.fileReader.BaseStream.Length
                     && containerCount < 16)
