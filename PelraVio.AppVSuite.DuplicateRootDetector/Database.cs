@@ -343,12 +343,12 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
               {
                 AppV.SftFile sftFile = new AppV.SftFile(sftPath);
 
-                ((SqlCeParameter)cmdInsert.Parameters["path"]).Value = sftPath;
-                ((SqlCeParameter)cmdInsert.Parameters["root"]).Value = sftFile.CompressedIndex.RootDirectory;
-                ((SqlCeParameter)cmdInsert.Parameters["packageId"]).Value = sftFile.Index.PackageId;
-                ((SqlCeParameter)cmdInsert.Parameters["created"]).Value = sftFile.Smff.CreationTimeStamp.ToLocalTime();
-                ((SqlCeParameter)cmdInsert.Parameters["modified"]).Value = sftFile.Smff.ModificationTimeStamp.ToLocalTime();
-                ((SqlCeParameter)cmdInsert.Parameters["size"]).Value = new FileInfo(sftPath).Length;
+                cmdInsert.Parameters["path"].Value = sftPath;
+                cmdInsert.Parameters["root"].Value = sftFile.CompressedIndex.RootDirectory;
+                cmdInsert.Parameters["packageId"].Value = sftFile.Index.PackageId;
+                cmdInsert.Parameters["created"].Value = sftFile.Smff.CreationTimeStamp.ToLocalTime();
+                cmdInsert.Parameters["modified"].Value = sftFile.Smff.ModificationTimeStamp.ToLocalTime();
+                cmdInsert.Parameters["size"].Value = new FileInfo(sftPath).Length;
 
                 cmdInsert.ExecuteNonQuery();
 
@@ -402,7 +402,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
     {
       DataTable dt = new DataTable();
       SqlCeDataAdapter da = new SqlCeDataAdapter("SELECT * FROM Files WHERE (RootFolder = @root)", this.Connection);
-      da.SelectCommand.Parameters.AddWithValue("@root", (object)rootFolderName ?? string.Empty);
+      da.SelectCommand.Parameters.AddWithValue("@root", rootFolderName ?? string.Empty);
       da.Fill(dt);
       da.Dispose();
 

@@ -328,7 +328,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
 			SearchStatus status = e.UserState as SearchStatus;
 			if (status != null)
 			{
-				statusLabel.Text = status.StatusMessage.ToString();
+				statusLabel.Text = status.StatusMessage;
 			}
 		}
 

@@ -37,8 +37,7 @@ namespace SyraFen.Win32
             AssocQueryString(ASSOCF.VERIFY, ASSOCSTR.FRIENDLYDOCNAME, extension, null, friendlyName, ref length);
 
             // Convert to string and return
-            string friendlyNameString = friendlyName.ToString();
-            return friendlyNameString;
+            return friendlyName.ToString();
         }
     }
 }

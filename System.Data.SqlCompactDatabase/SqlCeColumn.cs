@@ -80,15 +80,13 @@ namespace System.Data.SqlCompactDatabase
 			get
 			{
 				string template = "[{0}] {1}{2}{3}{4}";
-				string temp = string.Format(
+				return string.Format(
 					template, 
 					name == null ? null : name.Replace("]", "]]"),
 					type.DisplayName(),
 					LengthMatters ? string.Format(" ({0})", length) : string.Empty,
 					identity ? " IDENTITY" : string.Empty,
 					nullable ? string.Empty : " NOT NULL");
-
-				return temp;
 			}
 		}
 	}

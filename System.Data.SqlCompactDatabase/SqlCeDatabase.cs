@@ -224,7 +224,7 @@ namespace System.Data.SqlCompactDatabase
 			return columns;            
 		}
 
-		private SqlCeCommand BuildInsertCommandText(string tableName, List<SqlCeColumn> columns)
+		private SqlCeCommand BuildInsertCommand(string tableName, List<SqlCeColumn> columns)
 		{
 			SqlCeCommand command = CreateCommand();
 			
@@ -284,7 +284,7 @@ namespace System.Data.SqlCompactDatabase
 				adapter.Fill(table);
 				adapter.Dispose();
 
-				SqlCeCommand insertCommand = BuildInsertCommandText(sourceTableName, columns);
+				SqlCeCommand insertCommand = BuildInsertCommand(sourceTableName, columns);
 
 				// Reason for doing a transaction instead of just issuing inserts is performance            
 				using (SqlCeTransaction transaction = BeginTransaction())
@@ -752,8 +752,7 @@ namespace System.Data.SqlCompactDatabase
 
 		private string GetConnectionString(ConnectionMode mode)
 		{
-            string connectionString = string.Format("Data Source = '{0}'; Mode = '{1}'", databaseFilePath, mode.DisplayName());
-            return connectionString;
+            return string.Format("Data Source = '{0}'; Mode = '{1}'", databaseFilePath, mode.DisplayName());
 		}
 
 		private string GetConnectionString()
