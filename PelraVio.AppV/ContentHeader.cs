@@ -73,14 +73,14 @@ namespace PelraVio.AppV
         }
 
         /// <summary>
-        /// Gets the most recent history entry.
+        /// Gets the most recent history entry, or null when there is none.
         /// </summary>
         public HistoryEntry LastHistoryEntry
         {
             get
             {
                 this.ReadSection();
-                return this.historyEntries[this.historyEntries.Count - 1];
+                return this.historyEntries.Count == 0 ? null : this.historyEntries[this.historyEntries.Count - 1];
             }
         }
         #endregion

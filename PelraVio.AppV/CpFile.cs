@@ -80,66 +80,71 @@ namespace PelraVio.AppV
                 this.inputStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
                 this.reader = new BinaryReader(this.inputStream, System.Text.Encoding.ASCII);
 
-                if (reader.PeekChar() != -1)
+                try
                 {
-                    // read the header
-                    header = new CpFileHeader(this.reader);
-
-                    // now we need to get each section
-                    UInt32 nextSectionOffset = this.header.FirstSectionOffset;
-                    while (nextSectionOffset != UInt32.MaxValue)
+                    if (reader.PeekChar() != -1)
                     {
-                        reader.BaseStream.Seek(nextSectionOffset, SeekOrigin.Begin);
-                        DataSection section = new DataSection(reader);
+                        // read the header
+                        header = new CpFileHeader(this.reader);
 
-                        // add this to the internal tracking list
-                        this.dataSections.Add(section);
-
-                        // track the offset to the next section
-                        nextSectionOffset = section.NextSectionOffset;
-
-                        // initialize the data stream objects
-                        switch (section.SectionType)
+                        // now we need to get each section
+                        UInt32 nextSectionOffset = this.header.FirstSectionOffset;
+                        while (nextSectionOffset != UInt32.MaxValue)
                         {
-                            case SectionIdentifierCode.UniqueIdCopy:
-                                this.uniqueIdCopySection = new UniqueIDCopy(section.GetSectionData());
-                                break;
+                            reader.BaseStream.Seek(nextSectionOffset, SeekOrigin.Begin);
+                            DataSection section = new DataSection(reader);
 
-                            case SectionIdentifierCode.NtObjectExclusionList:
-                                this.excludedObjectsList = new NtObjectList(section.GetSectionData());
-                                break;
+                            // add this to the internal tracking list
+                            this.dataSections.Add(section);
 
-                            case SectionIdentifierCode.MappingDataForVfsEntries:
-                                this.vfsMappingList = new VfsMappingList(section.GetSectionData());
-                                break;
+                            // track the offset to the next section
+                            nextSectionOffset = section.NextSectionOffset;
 
-                            case SectionIdentifierCode.ListOfVfsSourcePaths:
-                                this.vfsSourcePathList = new VfsSourcePathList(section.GetSectionData());
-                                break;
+                            // initialize the data stream objects
+                            switch (section.SectionType)
+                            {
+                                case SectionIdentifierCode.UniqueIdCopy:
+                                    this.uniqueIdCopySection = new UniqueIDCopy(section.GetSectionData());
+                                    break;
 
-                            case SectionIdentifierCode.VirtualRegistryData:
-                                this.virtualRegistryData = new VirtualRegistryEntryList(section.GetSectionData());
-                                break;
+                                case SectionIdentifierCode.NtObjectExclusionList:
+                                    this.excludedObjectsList = new NtObjectList(section.GetSectionData());
+                                    break;
+
+                                case SectionIdentifierCode.MappingDataForVfsEntries:
+                                    this.vfsMappingList = new VfsMappingList(section.GetSectionData());
+                                    break;
+
+                                case SectionIdentifierCode.ListOfVfsSourcePaths:
+                                    this.vfsSourcePathList = new VfsSourcePathList(section.GetSectionData());
+                                    break;
+
+                                case SectionIdentifierCode.VirtualRegistryData:
+                                    this.virtualRegistryData = new VirtualRegistryEntryList(section.GetSectionData());
+                                    break;
                             
-                            case SectionIdentifierCode.VirtualRegistryDataUser:
-                                this.virtualUserRegistryData = new VirtualRegistryEntryList(section.GetSectionData());
-                                break;
+                                case SectionIdentifierCode.VirtualRegistryDataUser:
+                                    this.virtualUserRegistryData = new VirtualRegistryEntryList(section.GetSectionData());
+                                    break;
 
-                            case SectionIdentifierCode.VirtualRegistryDataMachine:
-                                this.virtualMachineRegistryData = new MachineVirtualRegistryData(section.GetSectionData());
-                                break;
+                                case SectionIdentifierCode.VirtualRegistryDataMachine:
+                                    this.virtualMachineRegistryData = new MachineVirtualRegistryData(section.GetSectionData());
+                                    break;
 
-                            case SectionIdentifierCode.Fonts:
-                                this.fontPathList = new FontPathEntryList(section.GetSectionData());
-                                break;
+                                case SectionIdentifierCode.Fonts:
+                                    this.fontPathList = new FontPathEntryList(section.GetSectionData());
+                                    break;
+                            }
                         }
                     }
                 }
-                
-                // close the reader and file stream
-                reader.Close();
-                inputStream.Close();
-                inputStream.Dispose();
+                finally
+                {
+                    // close the reader and file stream
+                    reader.Close();
+                    inputStream.Close();
+                    inputStream.Dispose();
+                }
             }
             else
             {

@@ -48,7 +48,7 @@ namespace PelraVio.AppV
                 this.commonHeader = new CommonSectionHeader(fileReader.ReadBytes(CommonSectionHeader.HeaderSize));
             }
             
-            fileReader.BaseStream.Seek(this.startPositionInFile + this.commonHeader.SectionSize, SeekOrigin.Begin);
+            fileReader.BaseStream.Seek(this.commonHeader == null ? fileReader.BaseStream.Length : this.startPositionInFile + this.commonHeader.SectionSize, SeekOrigin.Begin);
         }
 
         /// <summary>

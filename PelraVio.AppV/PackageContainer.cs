@@ -58,7 +58,7 @@ namespace PelraVio.AppV
 			Byte[] packName;
 			UnicodeEncoding unicodeEnc = new UnicodeEncoding();
 			packName = fileReader.ReadBytes(128);
-			packageName = unicodeEnc.GetString(packName);
+			packageName = unicodeEnc.GetString(packName).TrimEnd('\0');
 			dirVersion = fileReader.ReadUInt32();
 			bytes = fileReader.ReadBytes(16);
 			packVersionGuid = new Guid(bytes);

@@ -72,62 +72,70 @@ namespace PelraVio.AppV
                 this.inputStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
                 this.reader = new BinaryReader(this.inputStream, Encoding.ASCII);
 
-                ASCIIEncoding ascii = new ASCIIEncoding();
-
-                // Loop through the byte array appropriately until every identifier is found.
-                while (!(this.reader.PeekChar() == -1))
+                try
                 {
-                    // Read the Identifier of the next Header/Section
-                    byte[] identifierBytes = this.reader.ReadBytes(4);
-                    string identifierName = ascii.GetString(identifierBytes).ToUpperInvariant();
-                    this.reader.BaseStream.Seek(-4, SeekOrigin.Current);
+                    ASCIIEncoding ascii = new ASCIIEncoding();
 
-                    switch (identifierName)
+                    // Loop through the byte array appropriately until every identifier is found.
+                    while (!(this.reader.PeekChar() == -1))
                     {
-                        // DIFFERENTIAL SFT HEADER
-                        case "DSFT":
-                            this.dsft = new DifferentialSftHeader(this.reader);
-                            break;
+                        // Read the Identifier of the next Header/Section
+                        byte[] identifierBytes = this.reader.ReadBytes(4);
+                        string identifierName = ascii.GetString(identifierBytes).ToUpperInvariant();
+                        this.reader.BaseStream.Seek(-4, SeekOrigin.Current);
 
-                        // Version Table
-                        case "SMFF":
-                            this.smff = new SmffHeader(this.reader);
-                            break;
+                        switch (identifierName)
+                        {
+                            // DIFFERENTIAL SFT HEADER
+                            case "DSFT":
+                                this.dsft = new DifferentialSftHeader(this.reader);
+                                break;
 
-                        // Properties
-                        case "PROP":
-                            this.prop = new PropertiesHeader(this.reader);
-                            break;
+                            // Version Table
+                            case "SMFF":
+                                this.smff = new SmffHeader(this.reader);
+                                break;
 
-                        // Index
-                        case "INDX":
-                            this.indx = new IndexHeader(this.reader);
-                            break;
+                            // Properties
+                            case "PROP":
+                                this.prop = new PropertiesHeader(this.reader);
+                                break;
 
-                        case "CIDX":
-                            this.cidx = new CompressedIndexHeader(this.reader, this.prop.CompressionType);
-                            break;
+                            // Index
+                            case "INDX":
+                                this.indx = new IndexHeader(this.reader);
+                                break;
 
-                        // Block Map
-                        case "BMAP":
-                            this.bmap = new BlockMapHeader(this.reader);
-                            break;
+                            case "CIDX":
+                                this.cidx = new CompressedIndexHeader(this.reader, this.prop.CompressionType);
+                                break;
 
-                        // Content Description
-                        case "CONT":
-                            this.cont = new ContentHeader(this.reader);
-                            break;
+                            // Block Map
+                            case "BMAP":
+                                this.bmap = new BlockMapHeader(this.reader);
+                                break;
 
-                        // Data
-                        // Do not parse, too big, but store the location of where it starts.
-                        case "DATA":
-                            this.dataSectionStart = this.reader.BaseStream.Position;
-                            this.reader.BaseStream.Seek(0, SeekOrigin.End);
-                            break;
+                            // Content Description
+                            case "CONT":
+                                this.cont = new ContentHeader(this.reader);
+                                break;
 
-                        default:
-                            throw new InvalidOperationException(string.Format("Unknown section identifier \"{0}\" in {1}.", identifierName, filePath));
+                            // Data
+                            // Do not parse, too big, but store the location of where it starts.
+                            case "DATA":
+                                this.dataSectionStart = this.reader.BaseStream.Position;
+                                this.reader.BaseStream.Seek(0, SeekOrigin.End);
+                                break;
+
+                            default:
+                                throw new InvalidOperationException(string.Format("Unknown section identifier \"{0}\" in {1}.", identifierName, filePath));
+                        }
                     }
+                }
+                catch
+                {
+                    this.Dispose();
+                    throw;
                 }
             }
             else
@@ -250,19 +258,24 @@ namespace PelraVio.AppV
         {
             FileStream toWriteTo = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None);
             BinaryWriter writer = new BinaryWriter(toWriteTo);
-            BlockMapEntry blockMap = this.bmap.GetBlockMapEntry(entry);
-
-            if (blockMap != null)
+            try
             {
-                for (int index = 0; index < blockMap.Offsets.Length; index++)
+                BlockMapEntry blockMap = this.bmap.GetBlockMapEntry(entry);
+
+                if (blockMap != null)
                 {
-                    DataBlock tempBlock = this.GetDataBlock(blockMap.Offsets[index]);
-                    tempBlock.WriteBytesToFile(writer, this.prop.CompressionType);
+                    for (int index = 0; index < blockMap.Offsets.Length; index++)
+                    {
+                        DataBlock tempBlock = this.GetDataBlock(blockMap.Offsets[index]);
+                        tempBlock.WriteBytesToFile(writer, this.prop.CompressionType);
+                    }
                 }
             }
-
-            writer.Close();
-            toWriteTo.Close();
+            finally
+            {
+                writer.Close();
+                toWriteTo.Close();
+            }
         }
         #endregion
     }

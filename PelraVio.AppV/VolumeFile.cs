@@ -72,89 +72,97 @@ namespace PelraVio.AppV
                 int bytesRead = 0;
                 this.inputStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
                 this.fileReader = new BinaryReader(this.inputStream, Encoding.UTF8);
-                uint containerBlockSize = 0;
-                uint storageBlockSize = 0;
-                VolumeContainer temp;
-                while (this.fileReader.BaseStream.Position != this.fileReader.BaseStream.Length && containerBlockSize == 0)
+                try
                 {
-                    temp = new VolumeContainer(this.fileReader);
-                    containerBlockSize = temp.ContainerBlockSize;
-                    storageBlockSize = temp.StorageBlockSize;
-                }
-
-                if (containerBlockSize == 0)
-                {
-                    return;
-                }
-
-                if (storageBlockSize == 0)
-                {
-                    return;
-                }
-
-                // Seek to the beginning of the file.
-                this.fileReader.BaseStream.Seek(0, SeekOrigin.Begin);
-
-                int containerCount = 0;
-                byte[] tempData = new byte[Math.Min(containerBlockSize, this.fileReader.BaseStream.Length)];
-
-                while (this.fileReader.BaseStream.Position != this.fileReader.BaseStream.Length
-                    && containerCount < 16)
-                {
-                    // Reading the container data.
-                    bytesRead = this.fileReader.Read(tempData, 0, tempData.Length);
-                    MemoryStream tempEntryStream = new MemoryStream(tempData, false);
-                    BinaryReader tempEntryReader = new BinaryReader(tempEntryStream);
-                    CommonHeader ch = new CommonHeader(tempEntryReader);
-                    tempEntryReader.BaseStream.Seek(0, SeekOrigin.Begin);
-                    switch (ch.TypeId)
+                    uint containerBlockSize = 0;
+                    uint storageBlockSize = 0;
+                    VolumeContainer temp;
+                    while (this.fileReader.BaseStream.Position != this.fileReader.BaseStream.Length && containerBlockSize == 0)
                     {
-                        case ContainerType.VOLUME_CONTAINER_P:
-                            this.volumeContainerPrimary = new VolumeContainer(tempEntryReader);
-                            containerCount++;
-                            break;
-                        case ContainerType.VOLUME_CONTAINER_S:
-                            this.volumeContainerSecondary = new VolumeContainer(tempEntryReader);
-                            containerCount++;
-                            break;
-                        case ContainerType.CONTAINER_ALLOCATION_MAP:
-                            this.containerMap = new ContainerAllocationMap(tempEntryReader);
-                            containerCount++;
-                            break;
-
-                        case ContainerType.SECURITY_DESCRIPTOR:
-                            this.securityDescriptors = new SecurityDescriptorContainer(tempEntryReader);
-                            containerCount++;
-                            break;
-
-                        case ContainerType.STORE_ALLOCATION_MAP:
-                            this.storageAllocationMap = new StorageAllocationMap(tempEntryReader);
-                            containerCount++;
-                            break;
-
-                        case ContainerType.CONTAINER_RESERVED:
-                            containerCount++;
-                            break;
-
-                        case ContainerType.PACKAGE_DIRECTORY:
-                            this.rootDirectory = new RootDirectoryContainer(tempEntryReader);
-                            containerCount++;
-                            break;
-
-                        case ContainerType.CONTAINER_EMPTY:
-                            break;
-                        case ContainerType.CONTAINER_PACKAGE:
-                            break;
-                        case ContainerType.LINK_DATA:
-                            break;
+                        temp = new VolumeContainer(this.fileReader);
+                        containerBlockSize = temp.ContainerBlockSize;
+                        storageBlockSize = temp.StorageBlockSize;
                     }
 
-                    tempEntryReader.Close();
-                    tempEntryStream.Close();
-                    tempEntryStream.Dispose();
-                }
+                    if (containerBlockSize == 0)
+                    {
+                        return;
+                    }
 
-                this.containerMap.Process(this.containerTable, containerBlockSize, storageBlockSize, this.fileReader);
+                    if (storageBlockSize == 0)
+                    {
+                        return;
+                    }
+
+                    // Seek to the beginning of the file.
+                    this.fileReader.BaseStream.Seek(0, SeekOrigin.Begin);
+
+                    int containerCount = 0;
+                    byte[] tempData = new byte[Math.Min(containerBlockSize, this.fileReader.BaseStream.Length)];
+
+                    while (this.fileReader.BaseStream.Position != this.fileReader.BaseStream.Length
+                        && containerCount < 16)
+                    {
+                        // Reading the container data.
+                        bytesRead = this.fileReader.Read(tempData, 0, tempData.Length);
+                        MemoryStream tempEntryStream = new MemoryStream(tempData, false);
+                        BinaryReader tempEntryReader = new BinaryReader(tempEntryStream);
+                        CommonHeader ch = new CommonHeader(tempEntryReader);
+                        tempEntryReader.BaseStream.Seek(0, SeekOrigin.Begin);
+                        switch (ch.TypeId)
+                        {
+                            case ContainerType.VOLUME_CONTAINER_P:
+                                this.volumeContainerPrimary = new VolumeContainer(tempEntryReader);
+                                containerCount++;
+                                break;
+                            case ContainerType.VOLUME_CONTAINER_S:
+                                this.volumeContainerSecondary = new VolumeContainer(tempEntryReader);
+                                containerCount++;
+                                break;
+                            case ContainerType.CONTAINER_ALLOCATION_MAP:
+                                this.containerMap = new ContainerAllocationMap(tempEntryReader);
+                                containerCount++;
+                                break;
+
+                            case ContainerType.SECURITY_DESCRIPTOR:
+                                this.securityDescriptors = new SecurityDescriptorContainer(tempEntryReader);
+                                containerCount++;
+                                break;
+
+                            case ContainerType.STORE_ALLOCATION_MAP:
+                                this.storageAllocationMap = new StorageAllocationMap(tempEntryReader);
+                                containerCount++;
+                                break;
+
+                            case ContainerType.CONTAINER_RESERVED:
+                                containerCount++;
+                                break;
+
+                            case ContainerType.PACKAGE_DIRECTORY:
+                                this.rootDirectory = new RootDirectoryContainer(tempEntryReader);
+                                containerCount++;
+                                break;
+
+                            case ContainerType.CONTAINER_EMPTY:
+                                break;
+                            case ContainerType.CONTAINER_PACKAGE:
+                                break;
+                            case ContainerType.LINK_DATA:
+                                break;
+                        }
+
+                        tempEntryReader.Close();
+                        tempEntryStream.Close();
+                        tempEntryStream.Dispose();
+                    }
+
+                    this.containerMap.Process(this.containerTable, containerBlockSize, storageBlockSize, this.fileReader);
+                }
+                catch
+                {
+                    this.Dispose();
+                    throw;
+                }
             }
             else
             {

@@ -121,9 +121,15 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 		}
 
 		[Fact]
-		public void MissingCpFileIsRefused()
+		public void MissingOrTruncatedCpFileIsRefused()
 		{
 			Assert.Throws<FileNotFoundException>(() => new CpFile(Path.Combine(Path.GetTempPath(), "no-such-file.cp")));
+			using (TestFolder folder = new TestFolder())
+			{
+				File.WriteAllBytes(folder["cut.cp"], new byte[40]);
+				Assert.Throws<EndOfStreamException>(() => new CpFile(folder["cut.cp"]));
+				File.Open(folder["cut.cp"], FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+			}
 		}
 	}
 }

@@ -87,6 +87,9 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 					Assert.Equal(Guid.Empty, package.CompressedIndex.FindOSGuardFileGuid());
 					Assert.Null(package.DifferentialSft);
 				}
+
+				ContentHeader noHistory = new ContentHeader(new BinaryReader(new MemoryStream(SftBuilder.Section("CONT", new byte[20]))));
+				Assert.Null(noHistory.LastHistoryEntry);
 			}
 		}
 
@@ -98,6 +101,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				Assert.Throws<FileNotFoundException>(() => new SftFile(folder["missing.sft"]));
 				File.WriteAllBytes(folder["other.sft"], SftBuilder.Section("ABCD", new byte[4]));
 				Assert.Contains("ABCD", Assert.Throws<InvalidOperationException>(() => new SftFile(folder["other.sft"])).Message);
+				File.Open(folder["other.sft"], FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
 			}
 		}
 
@@ -123,6 +127,33 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 
 				Assert.Equal(content, File.ReadAllBytes(folder["notes.txt"]));
 				Assert.Empty(File.ReadAllBytes(folder["root"]));
+			}
+		}
+
+		[Fact]
+		public void TruncatedPackages()
+		{
+			using (TestFolder folder = new TestFolder())
+			{
+				SftBuilder builder = new SftBuilder();
+				Guid id = builder.AddFile("notes.txt", new byte[250]);
+				builder.Write(folder["app.sft"]);
+				byte[] whole = File.ReadAllBytes(folder["app.sft"]);
+
+				// The last data block ends inside its fields: the export fails, but the output file is closed.
+				File.WriteAllBytes(folder["cut.sft"], whole.Take(whole.Length - 60).ToArray());
+				using (SftFile package = new SftFile(folder["cut.sft"]))
+				{
+					Assert.Throws<EndOfStreamException>(() => package.ExportDirectoryEntry(package.CompressedIndex.DirectoryEntries[id], folder["notes.txt"]));
+					File.Open(folder["notes.txt"], FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+				}
+
+				// The file ends inside a section's header: the sections before it are still read.
+				File.WriteAllBytes(folder["short.sft"], whole.Take(Encoding.ASCII.GetString(whole).IndexOf("CONT") + 6).ToArray());
+				using (SftFile package = new SftFile(folder["short.sft"]))
+				{
+					Assert.Equal(builder.PackageId, package.Index.PackageId);
+				}
 			}
 		}
 	}

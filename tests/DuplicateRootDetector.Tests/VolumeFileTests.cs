@@ -132,7 +132,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 					Assert.Equal("tool.dll", tools.ChildDirectories.Single().LongName);
 
 					PackageContainer package = Assert.IsType<PackageContainer>(volume.GetContainer(40));
-					Assert.Equal("MyApp Package", package.PackageName.TrimEnd('\0'));
+					Assert.Equal("MyApp Package", package.PackageName);
 					Assert.Equal(5000UL, package.PackageSize);
 					Assert.Equal(75u, package.PercentLaunch);
 					Assert.Equal(SftBuilder.Modified, package.AccessTime);
@@ -165,9 +165,15 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 		}
 
 		[Fact]
-		public void MissingVolumeFileIsRefused()
+		public void MissingOrTruncatedVolumeFileIsRefused()
 		{
 			Assert.Throws<FileNotFoundException>(() => new VolumeFile(Path.Combine(Path.GetTempPath(), "no-such-volume.fsd")));
+			using (TestFolder folder = new TestFolder())
+			{
+				File.WriteAllBytes(folder["cut.fsd"], new byte[100]);
+				Assert.Throws<EndOfStreamException>(() => new VolumeFile(folder["cut.fsd"]));
+				File.Open(folder["cut.fsd"], FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+			}
 		}
 	}
 }
