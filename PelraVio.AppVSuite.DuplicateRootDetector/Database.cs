@@ -342,17 +342,21 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
               try
               {
                 AppV.SftFile sftFile = new AppV.SftFile(sftPath);
+                try
+                {
+                  cmdInsert.Parameters["path"].Value = sftPath;
+                  cmdInsert.Parameters["root"].Value = sftFile.CompressedIndex.RootDirectory;
+                  cmdInsert.Parameters["packageId"].Value = sftFile.Index.PackageId;
+                  cmdInsert.Parameters["created"].Value = sftFile.Smff.CreationTimeStamp.ToLocalTime();
+                  cmdInsert.Parameters["modified"].Value = sftFile.Smff.ModificationTimeStamp.ToLocalTime();
+                  cmdInsert.Parameters["size"].Value = new FileInfo(sftPath).Length;
 
-                cmdInsert.Parameters["path"].Value = sftPath;
-                cmdInsert.Parameters["root"].Value = sftFile.CompressedIndex.RootDirectory;
-                cmdInsert.Parameters["packageId"].Value = sftFile.Index.PackageId;
-                cmdInsert.Parameters["created"].Value = sftFile.Smff.CreationTimeStamp.ToLocalTime();
-                cmdInsert.Parameters["modified"].Value = sftFile.Smff.ModificationTimeStamp.ToLocalTime();
-                cmdInsert.Parameters["size"].Value = new FileInfo(sftPath).Length;
-
-                cmdInsert.ExecuteNonQuery();
-
-                sftFile.Dispose();
+                  cmdInsert.ExecuteNonQuery();
+                }
+                finally
+                {
+                  sftFile.Dispose();
+                }
               }
               catch (InvalidOperationException ioEx)
               {
@@ -369,6 +373,10 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
                 message.Append(sftPath.Length);
                 message.Append(" characters.");
                 LogError(sftPath, message.ToString());
+              }
+              catch (IOException readEx)
+              {
+                LogError(sftPath, readEx.Message);
               }
             }
           }
@@ -520,7 +528,8 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
     /// <summary>
     /// Returns an elliptical version of the path by replacing 
     /// the largest segment in the path with '...' until the 
-    /// path is 255 characters or less.
+    /// path is 255 characters or less. Where no folder is
+    /// left to shorten, the end of the path is cut off.
     /// </summary>
     /// <param name="path">Path to reduce in size using ellipsis.</param>
     /// <returns>
@@ -540,6 +549,11 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
           {
             largestIndex = i;
           }
+        }
+
+        if (largestIndex >= sections.Length || sections[largestIndex] == "...")
+        {
+          return path.Substring(0, 252) + "...";
         }
 
         sections[largestIndex] = "...";

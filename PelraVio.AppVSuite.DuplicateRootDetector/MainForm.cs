@@ -101,6 +101,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
 			{
 				textFolderPath.Text = dlg.SelectedPath;
 			}
+			dlg.Dispose();
 		}
 
 		/// <summary>
@@ -208,6 +209,12 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
 			bgw.WorkerReportsProgress = false;
 
             PrepareListViewItems();
+
+            if (e.Error != null)
+            {
+                MessageBox.Show(this, e.Error.Message, "Duplicate Root Detector", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
 
             // Tell the user some results.
             StringBuilder msg = new StringBuilder();
@@ -438,8 +445,8 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
         /// <param name="e">Not used.</param>
         void ClickExportToolStripMenuItem(object sender, EventArgs e)
         {
-            allDataToXMLToolStripMenuItem.Enabled = db != null;
-            rootFolderListToHTMLToolStripMenuItem.Enabled = db != null;
+            allDataToXMLToolStripMenuItem.Enabled = db != null && !bgw.IsBusy;
+            rootFolderListToHTMLToolStripMenuItem.Enabled = db != null && !bgw.IsBusy;
         }
 
         /// <summary>
@@ -453,20 +460,27 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
             {
                 // Transform into HTML.
                 string tempFileName = Path.GetTempFileName();
-                db.WriteXmlFile(tempFileName);
-
-                XslTransformForm xslTransformForm = new XslTransformForm(tempFileName);
-                xslTransformForm.ShowDialog(this);
-
-                // Clean up the temp file.
                 try
                 {
-                    FileInfo info = new FileInfo(tempFileName);
-                    info.Attributes = FileAttributes.Normal;
-                    info.Delete();
+                    db.WriteXmlFile(tempFileName);
+
+                    using (XslTransformForm xslTransformForm = new XslTransformForm(tempFileName))
+                    {
+                        xslTransformForm.ShowDialog(this);
+                    }
                 }
-                catch (Exception)
+                finally
                 {
+                    // Clean up the temp file.
+                    try
+                    {
+                        FileInfo info = new FileInfo(tempFileName);
+                        info.Attributes = FileAttributes.Normal;
+                        info.Delete();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
         }

@@ -53,10 +53,16 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
 
             //Read in the report XML as an XML reader since it may be very large.
             XmlTextReader reader = new XmlTextReader(xmlFilePath);
-            reader.XmlResolver = null;
-            transform.Transform(reader, writer);
-            reader.Close();
-            writer.Close();
+            try
+            {
+                reader.XmlResolver = null;
+                transform.Transform(reader, writer);
+            }
+            finally
+            {
+                reader.Close();
+                writer.Close();
+            }
         }
 
         /// <summary>
@@ -146,36 +152,38 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector
         /// <returns>True if we selected a file, false otherwise.</returns>
         private bool BrowseForFile(List<string> extensionList, TextBox targetTextBox, bool checkFileExists, string initialDirectory)
         {
-            OpenFileDialog browser = new OpenFileDialog();
-            browser.CheckFileExists = checkFileExists;
-
-            SyraFen.FileDialogFilterBuilder FilterBuilder = new SyraFen.FileDialogFilterBuilder();
-
-            //Add our file extension filters.
-            foreach (string extension in extensionList)
+            using (OpenFileDialog browser = new OpenFileDialog())
             {
-                FilterBuilder.AddExtension(extension);
-            }
+                browser.CheckFileExists = checkFileExists;
 
-            //Show the extensions in our filter, since this is the usual behavior.
-            FilterBuilder.ShowExtensions = true;
+                SyraFen.FileDialogFilterBuilder FilterBuilder = new SyraFen.FileDialogFilterBuilder();
 
-            //Update the browser filter.
-            browser.Filter = FilterBuilder.FilterString;
+                //Add our file extension filters.
+                foreach (string extension in extensionList)
+                {
+                    FilterBuilder.AddExtension(extension);
+                }
 
-            if (initialDirectory != null)
-                browser.InitialDirectory = initialDirectory;
+                //Show the extensions in our filter, since this is the usual behavior.
+                FilterBuilder.ShowExtensions = true;
 
-            //Run our browser. 
-            if (browser.ShowDialog(this) == DialogResult.OK)
-            {
-                //Update the text in the associated text box.
-                targetTextBox.Text = browser.FileName;
+                //Update the browser filter.
+                browser.Filter = FilterBuilder.FilterString;
+
+                if (initialDirectory != null)
+                    browser.InitialDirectory = initialDirectory;
+
+                //Run our browser. 
+                if (browser.ShowDialog(this) == DialogResult.OK)
+                {
+                    //Update the text in the associated text box.
+                    targetTextBox.Text = browser.FileName;
                 
-                return true;
-            }
+                    return true;
+                }
 
-            return false;
+                return false;
+            }
         }
 
         private bool BrowseForFile(string extension, TextBox targetTextBox, bool checkFileExists, string initialDirectory)

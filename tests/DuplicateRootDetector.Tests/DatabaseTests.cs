@@ -1,7 +1,9 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Xml;
 using Xunit;
 
@@ -94,6 +96,9 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 			{
 				new SftBuilder().Write(folder["good.sft"]);
 				File.WriteAllText(folder["bad.sft"], "Hello, this is only text.");
+				File.WriteAllText(folder[new string('x', 250) + ".sft"], "Hello, this is only text.");
+				byte[] whole = File.ReadAllBytes(folder["good.sft"]);
+				File.WriteAllBytes(folder["cut.sft"], whole.Take(Encoding.ASCII.GetString(whole).IndexOf("CIDX") + 15).ToArray());
 				Assert.Equal(0, symlink(folder["nowhere"], folder["dead.sft"]));
 				Assert.Equal(0, symlink(folder.Path, folder["loop"]));
 
@@ -102,7 +107,10 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				Assert.Equal(1, db.SftFileCount);
 				Assert.True(db.HasErrors);
 				DataTable errors = db.ErrorTable;
-				Assert.Equal(2, errors.Rows.Count);
+				Assert.Equal(4, errors.Rows.Count);
+				Assert.Single(errors.Select("filePath LIKE '*cut.sft'"));
+				File.Open(folder["cut.sft"], FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+				Assert.StartsWith("/.../.../xxx", (string)errors.Select("Len(filePath) = 255").Single()["filePath"]);
 				DataRow bad = errors.Select("filePath LIKE '*bad.sft'")[0];
 				Assert.Equal(folder["bad.sft"], bad["filePath"]);
 				Assert.Contains("HELL", (string)bad["message"]);

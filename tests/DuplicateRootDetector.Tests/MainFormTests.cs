@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
@@ -84,6 +86,37 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 		}
 
 		[Fact]
+		public void ACheckThatStopsOnAnErrorSaysSo()
+		{
+			using (TestFolder folder = new TestFolder())
+			using (MainForm form = new MainForm())
+			using (Timer closer = new Timer { Interval = 50 })
+			{
+				File.WriteAllBytes(folder["empty.sft"], new byte[0]);
+				form.Show();
+				List<string> messages = new List<string>();
+				closer.Tick += (sender, e) =>
+				{
+					foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Text == "Duplicate Root Detector").ToArray())
+					{
+						messages.Add(Field<string>(box, "msgbox_text"));
+						box.Close();
+					}
+				};
+				closer.Start();
+
+				BackgroundWorker bgw = Field<BackgroundWorker>(form, "bgw");
+				bgw.RunWorkerAsync(folder.Path);
+				while (bgw.IsBusy)
+				{
+					Application.DoEvents();
+				}
+
+				Assert.StartsWith("Object reference not set", messages.Single());
+			}
+		}
+
+		[Fact]
 		public void ErrorWindowListsTheFilesThatCouldNotBeRead()
 		{
 			using (TestFolder folder = new TestFolder())
@@ -118,6 +151,30 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				export.PerformClick();
 				Assert.True(Field<ToolStripMenuItem>(form, "allDataToXMLToolStripMenuItem").Enabled);
 				Assert.True(Field<ToolStripMenuItem>(form, "rootFolderListToHTMLToolStripMenuItem").Enabled);
+
+				// While a second check runs, the data can't be exported.
+				BackgroundWorker bgw = Field<BackgroundWorker>(form, "bgw");
+				bgw.RunWorkerCompleted -= (RunWorkerCompletedEventHandler)Delegate.CreateDelegate(typeof(RunWorkerCompletedEventHandler), form, "BackgroundWorkCompleted");
+				bgw.RunWorkerAsync(folder.Path);
+				export.PerformClick();
+				Assert.False(Field<ToolStripMenuItem>(form, "allDataToXMLToolStripMenuItem").Enabled);
+				Assert.False(Field<ToolStripMenuItem>(form, "rootFolderListToHTMLToolStripMenuItem").Enabled);
+				while (bgw.IsBusy)
+				{
+					Application.DoEvents();
+				}
+				export.PerformClick();
+				Assert.True(Field<ToolStripMenuItem>(form, "rootFolderListToHTMLToolStripMenuItem").Enabled);
+
+				// The report window is closed and disposed; where the data can't be written, no temp file stays.
+				XslTransformForm shown = null;
+				form.BeginInvoke((Action)(() => { shown = Application.OpenForms.OfType<XslTransformForm>().Single(); shown.Close(); }));
+				Field<ToolStripMenuItem>(form, "rootFolderListToHTMLToolStripMenuItem").PerformClick();
+				Assert.True(shown.IsDisposed);
+				string[] tempFiles = Directory.GetFiles(Path.GetTempPath(), "tmp*");
+				Field<Database>(form, "db").Dispose();
+				Assert.ThrowsAny<Exception>(() => Field<ToolStripMenuItem>(form, "rootFolderListToHTMLToolStripMenuItem").PerformClick());
+				Assert.Equal(tempFiles, Directory.GetFiles(Path.GetTempPath(), "tmp*"));
 
 				form.Location = new Point(50, 60);
 				form.Size = new Size(640, 420);
@@ -154,6 +211,13 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 					Field<TextBox>(form, "textOutputFilePath").Text = folder["report.html"];
 					Assert.True(Field<Button>(form, "createFileButton").Enabled);
 					Call(form, "TransformXML", folder["report.html"]);
+				}
+
+				File.WriteAllText(folder["broken.xml"], "<sftFiles>");
+				using (XslTransformForm form = new XslTransformForm(folder["broken.xml"]))
+				{
+					Assert.Throws<TargetInvocationException>(() => Call(form, "TransformXML", folder["broken.html"]));
+					File.Open(folder["broken.html"], FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
 				}
 
 				XmlDocument report = new XmlDocument();
