@@ -78,6 +78,7 @@ namespace System.Data.SqlCompactDatabase
 				command.CommandText = BuildCreateTableCommand(tableName, columns);
 
 				command.ExecuteNonQuery();
+				command.Dispose();
 			}
 			else
 			{
@@ -88,6 +89,7 @@ namespace System.Data.SqlCompactDatabase
 						SqlCeCommand command = CreateCommand();
 						command.CommandText = string.Format("ALTER TABLE {0} ADD {1}", QuoteIdentifier(tableName), columns[i].CreateTableString);
 						command.ExecuteNonQuery();
+						command.Dispose();
 					}
 				}                
 			}
@@ -101,6 +103,7 @@ namespace System.Data.SqlCompactDatabase
 				command.CommandText = string.Format("ALTER TABLE {0} ADD {1}", QuoteIdentifier(tableName), column.CreateTableString);
 
 				command.ExecuteNonQuery();
+				command.Dispose();
 			}
 		}
 
@@ -512,12 +515,14 @@ namespace System.Data.SqlCompactDatabase
 
 		private bool ColumnExists(string tableName, string columnName)
 		{
-			SqlCeCommand command = CreateCommand();
-            command.CommandText = "SELECT COUNT(COLUMN_NAME) AS ColumnCount FROM INFORMATION_SCHEMA.Columns WHERE (COLUMN_NAME = @columnName) AND (TABLE_NAME = @tableName)";
-			command.Parameters.AddWithValue("@columnName", columnName ?? string.Empty);
-			command.Parameters.AddWithValue("@tableName", tableName ?? string.Empty);
+			using (SqlCeCommand command = CreateCommand())
+			{
+				command.CommandText = "SELECT COUNT(COLUMN_NAME) AS ColumnCount FROM INFORMATION_SCHEMA.Columns WHERE (COLUMN_NAME = @columnName) AND (TABLE_NAME = @tableName)";
+				command.Parameters.AddWithValue("@columnName", columnName ?? string.Empty);
+				command.Parameters.AddWithValue("@tableName", tableName ?? string.Empty);
 
-			return ((int)command.ExecuteScalar() > 0);
+				return ((int)command.ExecuteScalar() > 0);
+			}
 		}
 
 		protected string GetColumnType(string TableName, string ColumnName)
@@ -742,12 +747,14 @@ namespace System.Data.SqlCompactDatabase
 
 		private bool IndexExists(string tableName, string columnName)
 		{
-			SqlCeCommand command = CreateCommand();
-			command.CommandText = "SELECT COUNT(INDEX_NAME) AS IndexCount FROM INFORMATION_SCHEMA.INDEXES WHERE (COLUMN_NAME = @columnName) AND (TABLE_NAME = @tableName)";
-			command.Parameters.AddWithValue("@columnName", columnName ?? string.Empty);
-			command.Parameters.AddWithValue("@tableName", tableName ?? string.Empty);
-            
-			return ((int)command.ExecuteScalar() > 0);
+			using (SqlCeCommand command = CreateCommand())
+			{
+				command.CommandText = "SELECT COUNT(INDEX_NAME) AS IndexCount FROM INFORMATION_SCHEMA.INDEXES WHERE (COLUMN_NAME = @columnName) AND (TABLE_NAME = @tableName)";
+				command.Parameters.AddWithValue("@columnName", columnName ?? string.Empty);
+				command.Parameters.AddWithValue("@tableName", tableName ?? string.Empty);
+
+				return ((int)command.ExecuteScalar() > 0);
+			}
 		}
 
 		private string GetConnectionString(ConnectionMode mode)
