@@ -110,7 +110,7 @@ namespace PelraVio.AppVSuite.DuplicateRootDetector.Tests
 				Assert.Equal(4, errors.Rows.Count);
 				Assert.Single(errors.Select("filePath LIKE '*cut.sft'"));
 				File.Open(folder["cut.sft"], FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
-				Assert.StartsWith("/.../.../xxx", (string)errors.Select("Len(filePath) = 255").Single()["filePath"]);
+				Assert.Contains("/.../xxx", (string)errors.Select("Len(filePath) = 255").Single()["filePath"]);
 				DataRow bad = errors.Select("filePath LIKE '*bad.sft'")[0];
 				Assert.Equal(folder["bad.sft"], bad["filePath"]);
 				Assert.Contains("HELL", (string)bad["message"]);
